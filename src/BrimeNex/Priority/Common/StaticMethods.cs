@@ -540,7 +540,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
                         }
                     }
                 }
-                SmtpClient smtpClient = new SmtpClient(mailParamters.SmtpServer);
+                SmtpClient smtpClient = new SmtpClient(mailParamters.SmtpServer, mailParamters.Port) { Timeout = mailParamters.SmtpTimeout };
                 if (!string.IsNullOrEmpty(mailParamters.SendUserName) && !string.IsNullOrEmpty(mailParamters.SendPassword))
                 {
                     smtpClient.UseDefaultCredentials = true;
@@ -782,7 +782,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
                     }
                 }
             }
-            SmtpClient smtpClient = new SmtpClient(mailParamters.SmtpServer);
+            SmtpClient smtpClient = new SmtpClient(mailParamters.SmtpServer, mailParamters.Port) { Timeout = mailParamters.SmtpTimeout };
             if (!string.IsNullOrEmpty(mailParamters.SendUserName) && !string.IsNullOrEmpty(mailParamters.SendPassword))
             {
                 string[] splAcc = mailParamters.SendUserName.Split('\\');
