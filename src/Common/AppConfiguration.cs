@@ -299,10 +299,10 @@ namespace RALRIZA.Common
         public void RefreshDebugConfig()
         {
             Configuration newCfg = null;
-            // This reads "<main path>.debug", not the "debug.config" name chosen by
-            // InitConfiguration, and it runs even when no debug file was loaded.
+            // This rereads the "debug.config" chosen by InitConfiguration, and it runs even when
+            // no debug file was loaded.
             newCfg = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = _appConfigPath+".debug" }
+                new ExeConfigurationFileMap { ExeConfigFilename = _appDebugConfigPath }
                 , ConfigurationUserLevel.None);
             if (null != newCfg)
             {

@@ -48,9 +48,9 @@ namespace RALRIZA.Common.Logger
 
         #region User And Session Properties
         /// <summary>
-        /// This property is never assigned here; the lines use the private _title field instead.
+        /// The title given to the constructor or to SetTitleObject.
         /// </summary>
-        public TitleDataObject titleObject { get; private set; }
+        public TitleDataObject titleObject { get { return _title; } }
 
         public string CoUserID
         {
