@@ -32,16 +32,12 @@ namespace RALRIZA.Common
 
         public static int[] ToIntArray(Enum o)
         {
-            // Every element parses the whole enum text rather than the split part. With no
-            // separators given, Split splits on whitespace, and a combined flag value yields its
-            // total for each part.
-            return o.ToString().Split(new char[] { }).Select(i => (int)Enum.Parse(o.GetType(), o.ToString(), true)).ToArray();
+            return Converter.ToIntArray<Enum>(o);
         }
 
         public static string ToIntArrayString(Enum o)
         {
-            // Calling ToString on an int[] returns the array's type name, not its contents.
-            return o.ToString().Split(new char[] { }).Select(i => (int)Enum.Parse(o.GetType(), o.ToString(), true)).ToArray().ToString();
+            return string.Join(",", ToIntArray(o));
         }
 
 

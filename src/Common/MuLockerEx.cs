@@ -40,9 +40,8 @@ namespace RALRIZA.Common
         public MuLockerEx(bool disabled)
             : this()
         {
-            // disabled=true sets the flag to 0, which enables locking, and disabled=false sets it
-            // to 1.
-            _isLockDisableForce = (disabled ? 0 : 1);
+            // disabled=true sets the force-disable flag, so Lock never blocks.
+            _isLockDisableForce = (disabled ? 1 : 0);
         }
         #endregion
 

@@ -55,7 +55,7 @@ namespace RALRIZA.Common
         public static void SaveToFile(T objectToSerialize, string XMLFileName, bool ComplexObjectUnicodeSupport)
         {
             // When ComplexObjectUnicodeSupport is false, the file is overwritten with the writer's
-            // default encoding. When it is true, the XML is written as UTF-8 and appended to the
+            // default encoding. When it is true, the XML is written as UTF-8, also overwriting the
             // file.
             if (!ComplexObjectUnicodeSupport)
             {
@@ -87,9 +87,8 @@ namespace RALRIZA.Common
                 // result is discarded.
                 if (!string.IsNullOrEmpty(path))
                 {
-                    // The second argument is true, so repeated saves append another XML document
-                    // to the same file instead of replacing it.
-                    using (StreamWriter sw = new StreamWriter(path, true, System.Text.Encoding.UTF8))
+                    // The second argument is false, so a repeated save replaces the file.
+                    using (StreamWriter sw = new StreamWriter(path, false, System.Text.Encoding.UTF8))
                     {
                         sw.WriteLine(result);
                         sw.Close();

@@ -83,7 +83,6 @@ namespace RALRIZA.BrimeNex.Priority.Common
         public static string GetDateTimeStringFromDateTime(DateTime dt, StrDTFormat format)
         {
             string strRes = string.Empty;
-            // HHMMSS has no case here, so it yields an empty string.
             switch (format)
             {
                 case StrDTFormat.DDMMYYYY:
@@ -91,6 +90,9 @@ namespace RALRIZA.BrimeNex.Priority.Common
                     break;
                 case StrDTFormat.YYYYMMDD:
                     strRes = dt.ToString("yyyyMMdd");
+                    break;
+                case StrDTFormat.HHMMSS:
+                    strRes = dt.ToString("HHmmss");
                     break;
             }
             return strRes;
@@ -232,7 +234,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 {
                     // A '?' in the decoded text whose source byte was not a literal '?' marks a
                     // replaced byte. Only then is the buffer decoded again with a real encoding.
-                    if (str[ie] == '?' && array[ie] != (byte)'?')
+                    if (str[ie] == '?' && array[offset + ie] != (byte)'?')
                     {
                         non_latin = true;
                         break;
