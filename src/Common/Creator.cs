@@ -51,9 +51,12 @@ namespace RALRIZA.Common
                replicateConnectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(replicateURL);
                if (string.IsNullOrEmpty(replicateConnectionString))
                {
-                   // Clearing the flag here lets the final check reject the request when the
-                   // replicated definition is missing too.
+                   // Without a replicated definition the direct one is tried; the final check
+                   // rejects the request when that is missing too.
                    isReplicate = false;
+                   connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig("SqlServerConnection");
+                   try { connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig("SqlServerConnectionTimeOut")); }
+                   catch { }
                }
            }
 

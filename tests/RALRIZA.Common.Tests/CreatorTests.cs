@@ -60,18 +60,23 @@ namespace RALRIZA.Common.Tests
         }
 
         [Fact]
-        public void MissingDirectConnectionFallsBackToReplicatedWithWarning()
+        public void AMissingConnectionFallsBackToTheOther()
         {
             SharedConfig.Set("", Replicated);
             string message = "";
             Assert.Equal("Server=rep", Assert.IsType<ReplicatedWorker>(Create(ref message)).ConnectionString);
             Assert.Equal("Connection definition is missing or no full . Force try use definition for Repeater Mode.", message);
+
+            SharedConfig.Set("<add key=\"IsReplicate\" value=\"true\" /><add key=\"SqlServerConnectionTimeOut\" value=\"45\" />", Direct);
+            DirectWorker worker = Assert.IsType<DirectWorker>(Create(ref message));
+            Assert.Equal("Server=direct", worker.ConnectionString);
+            Assert.Equal(45, worker.TimeOut);
         }
 
         [Fact]
         public void NothingDefinedGivesNullAndTheError()
         {
-            SharedConfig.Set("<add key=\"IsReplicate\" value=\"true\" />", Direct);
+            SharedConfig.Set("<add key=\"IsReplicate\" value=\"true\" />", "");
             string message = "";
             Assert.Null(Create(ref message));
             Assert.Equal(string.Format(Missing, "RepUrl or SqlServerConnection", "IsReplicate"), message);
