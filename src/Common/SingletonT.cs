@@ -74,20 +74,19 @@ namespace RALRIZA.Common
                             // Create the object.
                             try
                             {
-                                // NonPublic together with Instance finds a non-public
+                                // NonPublic together with Instance also finds a non-public
                                 // parameterless constructor, which lets T hide its constructor
                                 // from other callers.
                                 _this = typeof(T).InvokeMember(typeof(T).Name,
-                                    BindingFlags.Instance | BindingFlags.NonPublic |
+                                    BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public |
                                     BindingFlags.CreateInstance |
                                     BindingFlags.OptionalParamBinding,
                                     null, null, null) as T;
                             }
                             catch (System.Exception e) //InvokeMember 失败
                             {
-                                // The dialog shows the full exception text, but the thrown
-                                // exception carries only the type name and does not wrap the
-                                // original exception.
+                                // The dialog shows the full exception text; the thrown exception
+                                // carries the type name and wraps the original exception.
                                 string msg = "SingletonT<T>:: Create Object Exeption [" + typeof(T).Name + "]\n"
                                               + e.ToString();
                                 if (!AppShowError._isService)
@@ -96,7 +95,7 @@ namespace RALRIZA.Common
                                 }
                                 // _this stays null after a failure, so the next access tries to
                                 // create the object again.
-                                throw new System.Exception("SingletonT<T> Create Object Exeption [" + typeof(T).Name + "]");
+                                throw new System.Exception("SingletonT<T> Create Object Exeption [" + typeof(T).Name + "]", e);
                             }
 
                             // The null check guards against the result of the as cast to T being

@@ -21,12 +21,13 @@ namespace RALRIZA.Common.Tests
         }
 
         [Fact]
-        public void OneInstancePerTypeThroughANonPublicConstructor()
+        public void OneInstancePerTypeThroughAPublicOrNonPublicConstructor()
         {
             Hidden first = SingletonT<Hidden>.Instance;
             Assert.NotNull(first);
             Assert.Same(first, SingletonT<Hidden>.Instance);
             Assert.NotNull(SingletonT<Other>.Instance);
+            Assert.NotNull(SingletonT<SynchronizedStorageQueueT<System.Text.StringBuilder>>.Instance);
         }
 
         [Fact]
