@@ -60,11 +60,9 @@ namespace RALRIZA.Common
             if (!ComplexObjectUnicodeSupport)
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
-                // If Serialize throws, Close is never reached, and the file handle stays open
-                // until the writer is finalized.
-                TextWriter textWriter = new StreamWriter(XMLFileName);
-                serializer.Serialize(textWriter, objectToSerialize);
-                textWriter.Close();
+                // The using block closes the file even when Serialize throws.
+                using (TextWriter textWriter = new StreamWriter(XMLFileName))
+                    serializer.Serialize(textWriter, objectToSerialize);
             }
             else
                 SaveComplexObjectToFile(objectToSerialize, XMLFileName);
@@ -78,7 +76,8 @@ namespace RALRIZA.Common
             string result = null;
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+            // UTF-8 without a byte order mark, so the text holds none; the StreamWriter below writes one.
+            System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, new System.Text.UTF8Encoding(false));
             serializer.Serialize(xmlTextWriter, objectToSerialize);
             // BaseStream is the same MemoryStream passed in above. ToArray copies all of its bytes
             // no matter what the current position is.
@@ -109,13 +108,13 @@ namespace RALRIZA.Common
         {
             DataStringOfSerializeObject = null;
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            // With utf8 set, the declaration and the bytes come from a UTF-8 XmlTextWriter.
-            // Without it, the StringWriter overload is used, and that one reports the string's own
+            // With utf8 set, the declaration and the bytes come from a UTF-8 XmlTextWriter that
+            // writes no byte order mark, so the string starts at the declaration. Without it, the StringWriter overload is used, and that one reports the string's own
             // encoding in the declaration.
             if (utf8)
             {
                 MemoryStream tmpStream = new MemoryStream();
-                System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(tmpStream, System.Text.Encoding.UTF8);
+                System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(tmpStream, new System.Text.UTF8Encoding(false));
                 serializer.Serialize(xmlTextWriter, objectToSerialize);
                 // This reassignment yields the same stream object, because BaseStream returns the
                 // stream handed to the writer.
@@ -153,9 +152,9 @@ namespace RALRIZA.Common
             // The bytes come from XmlSerializer writing straight to a stream, which defaults to
             // UTF-8. Decoding them with a different encoding can garble any non-ASCII characters.
             byte[] Buffer = SaveToByteArray(objectToSerialize);
-            // A null encoding falls back to ASCII, so every non-ASCII character becomes '?'. The
+            // A null encoding falls back to UTF-8, the encoding the bytes are written in. The
             // one-argument overload always takes this path.
-            if (null == encoding) encoding = System.Text.Encoding.ASCII;
+            if (null == encoding) encoding = System.Text.Encoding.UTF8;
             return encoding.GetString(Buffer);
         }
 

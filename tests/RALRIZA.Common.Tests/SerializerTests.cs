@@ -44,14 +44,14 @@ namespace RALRIZA.Common.Tests
             AssertSample(Serializer<Order>.ReadFromString(text));
             new Serializer<Order>().SaveToString(Sample, out text, true);
             Order order = null;
-            Serializer<Order>.ReadFromString(ref order, text.TrimStart('\uFEFF'));
+            Serializer<Order>.ReadFromString(ref order, text);
             AssertSample(order);
 
             Stream stream = new MemoryStream();
             Serializer<Order>.SaveToStream(Sample, ref stream);
             AssertSample(Serializer<Order>.ReadFromStream(stream));
             AssertSample(Serializer<Order>.ReadFromByteArray(Serializer<Order>.SaveToByteArray(Sample)));
-            Assert.Contains("<Quantity>3</Quantity>", Serializer<Order>.SaveToString(Sample));
+            AssertSample(Serializer<Order>.ReadFromString(Serializer<Order>.SaveToString(Sample)));
         }
 
         [Fact]
@@ -63,12 +63,9 @@ namespace RALRIZA.Common.Tests
                 Serializer<Order>.SaveToFile(new Order { Customer = "first", Quantity = 1 }, file, complex);
                 Serializer<Order>.SaveToFile(Sample, file, complex);
                 AssertSample(Serializer<Order>.ReadFromFile(file));
-                if (!complex)
-                {
-                    Order order = null;
-                    Serializer<Order>.ReadFromFile(ref order, file);
-                    AssertSample(order);
-                }
+                Order order = null;
+                Serializer<Order>.ReadFromFile(ref order, file);
+                AssertSample(order);
             }
         }
     }
