@@ -7,8 +7,8 @@ namespace RALRIZA.Common
         private ReaderWriterLockSlim m_SynchObj = null;
         private enum mode { none, read, write };
         /// <summary>
-        /// A single mode field is shared by all threads, so Unlock reflects the last lock taken by
-        /// any thread, not necessarily the caller's.
+        /// A single mode field is shared by all threads, so it records the last lock taken by any
+        /// thread, not necessarily the caller's.
         /// </summary>
         private mode m_Mode = mode.none;
 
@@ -25,7 +25,8 @@ namespace RALRIZA.Common
             try
             {
                 // Returns false on timeout. Recursive entry throws with the default recursion
-                // policy, and the catch then releases a lock already held.
+                // policy; the catch releases only a lock taken by this call, so one already held
+                // stays held.
                 if (m_SynchObj.TryEnterReadLock(timeout))
                 {
                     m_Mode = mode.read;
@@ -34,7 +35,7 @@ namespace RALRIZA.Common
             }
             catch
             {
-                UnlockRead();
+                if (doProgram) UnlockRead();
             }
             return doProgram;
         }
@@ -52,7 +53,7 @@ namespace RALRIZA.Common
             }
             catch
             {
-                UnlockWrite();
+                if (doProgram) UnlockWrite();
             }
             return doProgram;
         }
@@ -88,16 +89,15 @@ namespace RALRIZA.Common
         }
 
         /// <summary>
-        /// Releases according to the recorded mode; use UnlockRead or UnlockWrite when several
-        /// threads hold locks.
+        /// Releases the lock the calling thread holds.
         /// </summary>
         public void Unlock()
         {
-            if (m_Mode == mode.read)
+            if (m_SynchObj.IsReadLockHeld)
             {
                 UnlockRead();
             }
-            if (m_Mode == mode.write)
+            if (m_SynchObj.IsWriteLockHeld)
             {
                 UnlockWrite();
             }

@@ -97,11 +97,13 @@ namespace RALRIZA.Common.Tests
         {
             RWLocker locker = new RWLocker();
             Assert.True(locker.LockRead(100));
-            Assert.True(OnOtherThread(() => { bool got = locker.LockRead(50); locker.UnlockRead(); return got; }));
+            Assert.True(OnOtherThread(() => { bool got = locker.LockRead(50); locker.Unlock(); return got; }));
+            Assert.False(locker.LockRead(50));
             Assert.False(OnOtherThread(() => locker.LockWrite(50)));
-            locker.UnlockRead();
+            locker.Unlock();
 
             Assert.True(locker.LockWrite(100));
+            Assert.False(locker.LockWrite(50));
             Assert.False(OnOtherThread(() => locker.LockRead(50)));
             locker.Unlock();
             Assert.True(OnOtherThread(() => { bool got = locker.LockWrite(50); locker.UnlockWrite(); return got; }));
