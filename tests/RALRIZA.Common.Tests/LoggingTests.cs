@@ -125,13 +125,15 @@ namespace RALRIZA.Common.Tests
         }
 
         [Fact]
-        public void LinesAfterStopLoggerRestartTheWriter()
+        public void StopLoggerWritesWhatIsQueuedAndLaterLinesRestartTheWriter()
         {
             LogHelper helper = new LogHelper("Dialer");
-            string before = Marker(), after = Marker();
+            string before = Marker(), last = Marker(), after = Marker();
             helper.PrintLine("Call", before);
             Assert.NotNull(SharedLog.WaitFor(before));
+            helper.PrintLine("Call", last);
             helper.StopLogger();
+            Assert.Contains(SharedLog.Lines(), l => l.Contains(last));
             helper.PrintLine("Call", after);
             Assert.NotNull(SharedLog.WaitFor(after));
         }
@@ -144,13 +146,18 @@ namespace RALRIZA.Common.Tests
             File.SetLastWriteTime(old, DateTime.Now.AddDays(-30));
             string recent = Path.Combine(SharedLog.Folder, "unit-recent.log");
             File.WriteAllText(recent, "recent");
+            string other = Path.Combine(SharedLog.Folder, "unit.exe.config");
+            File.WriteAllText(other, "other");
+            File.SetLastWriteTime(other, DateTime.Now.AddDays(-30));
             SingletonT<Logging>.Instance.SetDaysLimitationAgo(7);
             try
             {
                 for (int i = 0; i < 600 && File.Exists(old); i++)
                     Thread.Sleep(100);
+                Thread.Sleep(100);
                 Assert.False(File.Exists(old));
                 Assert.True(File.Exists(recent));
+                Assert.True(File.Exists(other));
                 Assert.True(File.Exists(SharedLog.FileName));
             }
             finally

@@ -166,6 +166,7 @@ namespace RALRIZA.Common.Logger
                         ManagementObject local_disk = new ManagementObject("win32_logicaldisk.deviceid=\"" + m_LocalDisk + ":\"");
                         local_disk.Get();
                         UInt64 ulFreeSpace = (UInt64)local_disk["FreeSpace"];
+                        local_disk.Dispose();
 
                         // FreeSpace is in bytes and is divided by 1024 and then by 1000, so
                         // _minFreeSpace is roughly in megabytes. For example, 2,048,000,000 bytes
@@ -402,8 +403,11 @@ namespace RALRIZA.Common.Logger
                     Trace.UseGlobalLock = true;
 
                     // Clearing removes every Trace listener in the process, not only the ones this
-                    // class added, and then re-adds the file and console listeners.
+                    // class added, and then re-adds the file and console listeners. The previous
+                    // day's file listener is closed; the console one stays open.
                     Trace.Listeners.Clear();
+                    foreach (var chanel in _outputChanel)
+                        if (chanel.Key != "Console") chanel.Value.Close();
                     _outputChanel.Clear();
                     if (isLogToFile)
                     {
@@ -441,9 +445,11 @@ namespace RALRIZA.Common.Logger
         public void WriteBufferedLog(StringBuilder FormatedFullLogMessage)
         {
             // The line is queued with the arguments 10000 and 3 as SetData requires. The writer
-            // thread is started or restarted only when queueing succeeds.
+            // thread is started or restarted only when queueing succeeds; the lock lets only one
+            // caller create it.
             if (_synchronizationBuffer.SetData(FormatedFullLogMessage, 10000, 3))
             {
+                lock (_synchronizationBuffer)
                 if (null == _thWrite)
                 {
                     _thWrite = new ThWrite(this, _synchronizationBuffer);
@@ -617,9 +623,9 @@ namespace RALRIZA.Common.Logger
             if (_logDaysAgo < 0)
             {
                 DateTime theday = DateTime.Now;
-                // The pattern matches every file that starts with the base name, not only dated
-                // logs.
-                string[] files = Directory.GetFiles(_directory, _fileName + "*");
+                // The pattern matches the dated logs, base name + yyyyMMdd + ".log", and not other
+                // files that start with the base name.
+                string[] files = Directory.GetFiles(_directory, _fileName + "????????.log");
                 DateTime fileTime = theday;
                 foreach (var onefile in files)
                 {
@@ -734,6 +740,12 @@ namespace RALRIZA.Common.Logger
                 // Sleep() 함수를 사용하지 않고 Thread 중지 및 지정 시간 대기
                 IsStoped(_interval);
                 return bReturn;
+            }
+
+            // Stop ends the loop between passes; one more pass writes the lines queued meanwhile.
+            protected override void Epilogue()
+            {
+                Process(null);
             }
         }
         #endregion
