@@ -263,8 +263,9 @@ namespace RALRIZA.Common
 
         public static T CastToEnumFlag<T>(byte number)
         {
-            // If the number doesn't match any enum item it return an exception.
-            if (Enum.IsDefined(typeof(T), number))
+            // If the number doesn't match any enum item or flag combination it return an
+            // exception: such a value prints as digits, while a defined one prints as names.
+            if (!char.IsDigit(Enum.ToObject(typeof(T), number).ToString()[0]))
             {
                 return (T)Enum.ToObject(typeof(T), number);
             }
@@ -324,6 +325,7 @@ namespace RALRIZA.Common
             }
             catch
             {
+                if (null != fileStream) fileStream.Close();
             }
             return null;
         }

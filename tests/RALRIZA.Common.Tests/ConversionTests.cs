@@ -62,6 +62,8 @@ namespace RALRIZA.Common.Tests
             Assert.Equal(Rights.Write, Converter.CastToEnum<Rights>("Write"));
             Assert.Equal(Rights.Delete, ConvertHelper.CastToEnum<Rights>(4));
             Assert.Equal(Small.High, Converter.CastToEnumFlag<Small>(2));
+            Assert.Equal(Rights.Read | Rights.Delete, Converter.CastToEnumFlag<Rights>(5));
+            Assert.Equal(Rights.Read | Rights.Delete, ConvertHelper.CastToEnumFlag<Rights>(5));
             Assert.Throws<ArgumentOutOfRangeException>(() => ConvertHelper.CastToEnum<Rights>("write"));
             Assert.Throws<ArgumentOutOfRangeException>(() => Converter.CastToEnum<Rights>(3));
             Assert.Throws<ArgumentOutOfRangeException>(() => ConvertHelper.CastToEnumFlag<Small>(3));
