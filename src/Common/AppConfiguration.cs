@@ -163,11 +163,11 @@ namespace RALRIZA.Common
         /// </summary>
         public bool InitConfiguration(string app, bool isDebug)
         {
-            // The path is stored before the already-loaded check, so even a call that then throws
-            // replaces the path used by RefreshConfig.
-            _appConfigPath = app;
             if (null == _appConfig)
             {
+                // The path is stored only here, so a second call that throws keeps the path used
+                // by RefreshConfig.
+                _appConfigPath = app;
                 ExeConfigurationFileMap config = null;
                 // A null or empty path leaves the file map null, which is passed on to
                 // OpenMappedExeConfiguration.
@@ -196,7 +196,7 @@ namespace RALRIZA.Common
                 if (null != _appConfig)
                     _useSystemDefaultCall = false;
 
-                if (isDebug)
+                if (isDebug && null != _appConfigPath)
                 {
                     // The debug file sits next to the main config and is always named
                     // "debug.config"; for example "C:\svc\app.exe.config" gives
@@ -207,7 +207,7 @@ namespace RALRIZA.Common
                         _appDebugConfigPath = _appConfigPath.Substring(0, loc + 1) + "debug.config";
                     }
                     // With no separator in the path, _appDebugConfigPath keeps its earlier value,
-                    // "" at first, so no debug file is loaded.
+                    // "" at first, so no debug file is loaded. A null path loads none either.
                     if (File.Exists(_appDebugConfigPath))
                     {
                         ExeConfigurationFileMap x = new ExeConfigurationFileMap();

@@ -47,8 +47,8 @@ namespace RALRIZA.Common
             if (null == ThisModule)
             {
                 // A null assembly means the entry assembly. If that is null too, as can happen
-                // when called from unmanaged hosts, the executing assembly's CodeBase URI is used
-                // instead.
+                // when called from unmanaged hosts, the local path of the executing assembly's
+                // CodeBase URI is used instead.
                 ThisModule = System.Reflection.Assembly.GetEntryAssembly();
             }
             string path = "";
@@ -65,7 +65,7 @@ namespace RALRIZA.Common
                 ThisModule = Assembly.GetExecutingAssembly();
                 if (null != ThisModule)
                 {
-                    path = ThisModule.CodeBase;
+                    path = new Uri(ThisModule.CodeBase).LocalPath;
                 }
             }
             // For example "C:\svc\Dialer.exe" gives "C:\svc", "Dialer.exe", "Dialer" and

@@ -529,7 +529,11 @@ namespace RALRIZA.BrimeNex.Priority.Common
                     {
                         if (!string.IsNullOrEmpty(file))
                         {
-                            Attachment data = new Attachment(file, MediaTypeNames.Application.Octet);
+                            // A missing file throws out of this method after the message and the
+                            // attachments already opened are disposed.
+                            Attachment data;
+                            try { data = new Attachment(file, MediaTypeNames.Application.Octet); }
+                            catch { message.Dispose(); throw; }
                             System.Net.Mime.ContentDisposition disposition = data.ContentDisposition;
                             disposition.CreationDate = System.IO.File.GetCreationTime(file);
                             disposition.ModificationDate = System.IO.File.GetLastWriteTime(file);
@@ -759,11 +763,14 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 for (int i = 0; i < attachFiles.Length; i++)
                 {
                     // Null or empty entries are skipped without error. Any other path must exist,
-                    // or the Attachment constructor throws out of this method.
+                    // or the Attachment constructor throws out of this method, after the message
+                    // and the attachments already opened are disposed.
                     string file = attachFiles[i];
                     if (!string.IsNullOrEmpty(file))
                     {
-                        Attachment data = new Attachment(file, MediaTypeNames.Application.Octet);
+                        Attachment data;
+                        try { data = new Attachment(file, MediaTypeNames.Application.Octet); }
+                        catch { message.Dispose(); throw; }
                         System.Net.Mime.ContentDisposition disposition = data.ContentDisposition;
                         disposition.CreationDate = System.IO.File.GetCreationTime(file);
                         disposition.ModificationDate = System.IO.File.GetLastWriteTime(file);
