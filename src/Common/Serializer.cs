@@ -76,7 +76,8 @@ namespace RALRIZA.Common
             string result = null;
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            // UTF-8 without a byte order mark, so the text holds none; the StreamWriter below writes one.
+            // UTF-8 without a byte order mark, so the text holds none; the StreamWriter below
+            // writes one.
             System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, new System.Text.UTF8Encoding(false));
             serializer.Serialize(xmlTextWriter, objectToSerialize);
             // BaseStream is the same MemoryStream passed in above. ToArray copies all of its bytes
@@ -109,8 +110,9 @@ namespace RALRIZA.Common
             DataStringOfSerializeObject = null;
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             // With utf8 set, the declaration and the bytes come from a UTF-8 XmlTextWriter that
-            // writes no byte order mark, so the string starts at the declaration. Without it, the StringWriter overload is used, and that one reports the string's own
-            // encoding in the declaration.
+            // writes no byte order mark, so the string starts at the declaration. Without it, the
+            // StringWriter overload is used, and that one reports the string's own encoding in
+            // the declaration.
             if (utf8)
             {
                 MemoryStream tmpStream = new MemoryStream();
