@@ -163,15 +163,15 @@ namespace RALRIZA.Common.Logger
                     // so UNC or relative paths skip the check.
                     if (!string.IsNullOrEmpty(m_LocalDisk))
                     {
-                        ManagementObject local_disk = new ManagementObject("win32_logicaldisk.deviceid=\"" + m_LocalDisk + ":\"");
-                        local_disk.Get();
-                        UInt64 ulFreeSpace = (UInt64)local_disk["FreeSpace"];
-                        local_disk.Dispose();
+                        ManagementObject localDisk = new ManagementObject("win32_logicaldisk.deviceid=\"" + m_LocalDisk + ":\"");
+                        localDisk.Get();
+                        UInt64 ulFreeSpace = (UInt64)localDisk["FreeSpace"];
+                        localDisk.Dispose();
 
                         // FreeSpace is in bytes and is divided by 1024 and then by 1000, so
                         // _minFreeSpace is roughly in megabytes. For example, 2,048,000,000 bytes
                         // gives 2000, which is compared with _minFreeSpace.
-                        if (ulFreeSpace / (UInt64)(double)1024 / (UInt64)(double)1000 <= (UInt64)(long)_minFreeSpace)
+                        if (ulFreeSpace / 1024 / 1000 <= (UInt64)_minFreeSpace)
                         {
                             IsLoggerDisable = true;
                         }
@@ -243,21 +243,21 @@ namespace RALRIZA.Common.Logger
         {
             set
             {
-                bool flag = false;
+                bool locktaken = false;
                 if (_isCustom) return;
-                // The lock is taken on the current string instance, and the flag is checked again
+                // The lock is taken on the current string instance, and _isCustom is checked again
                 // inside it because another thread may have set it first.
                 string lockObject = _custom;
                 try
                 {
-                    Monitor.Enter(lockObject, ref flag);
+                    Monitor.Enter(lockObject, ref locktaken);
                     if (_isCustom) return;
                     _custom = value;
                     _isCustom = true;
                 }
                 finally
                 {
-                    if (flag)
+                    if (locktaken)
                         Monitor.Exit(lockObject);
                 }
             }
@@ -311,18 +311,18 @@ namespace RALRIZA.Common.Logger
             get
             {
                 string sLogFile = "";
-                bool flag = false;
+                bool locktaken = false;
                 // The lock object is the string instance at the time of the call; the setter below
                 // replaces _fileNameNew, so a reader and the writer can lock different objects.
                 string lockObject = _fileNameNew;
                 try
                 {
-                    Monitor.Enter(lockObject, ref flag);
+                    Monitor.Enter(lockObject, ref locktaken);
                     sLogFile = _fileNameNew;
                 }
                 finally
                 {
-                    if (flag) Monitor.Exit(lockObject);
+                    if (locktaken) Monitor.Exit(lockObject);
                 }
                 return sLogFile;
             }
@@ -381,16 +381,16 @@ namespace RALRIZA.Common.Logger
                         //lock
                         if (_fileNameNew != fileToOpen)
                         {
-                            bool flag = false;
+                            bool locktaken = false;
                             string lockObject = _fileNameNew;
                             try
                             {
-                                Monitor.Enter(lockObject, ref flag);
+                                Monitor.Enter(lockObject, ref locktaken);
                                 _fileNameNew = fileToOpen;
                             }
                             finally
                             {
-                                if (flag) Monitor.Exit(lockObject);
+                                if (locktaken) Monitor.Exit(lockObject);
                             }
                         }
                         if (_overWrite == true)
@@ -508,12 +508,9 @@ namespace RALRIZA.Common.Logger
                         str = "** EXCEPTION **";
                         break;
                 }
-                DateTime nowDay = DateTime.Now.ToLocalTime();
-                var sZerosUsed = "";
-                if (_isCustom) sZerosUsed = _custom + "\t";
-                // The time is read again here rather than from nowDay, so the two values can
-                // differ.
-                var strFormated = sZerosUsed + DateTime.Now.ToLocalTime().ToString("HH:mm:ss.fff")
+                var sFirstField = "";
+                if (_isCustom) sFirstField = _custom + "\t";
+                var strFormated = sFirstField + DateTime.Now.ToLocalTime().ToString("HH:mm:ss.fff")
                         + "\tT:" + (Thread.CurrentThread.ManagedThreadId).ToString("") + "\t"
                         + Class + "::"
                         + MethodName.ToString() + "[" + str + "]\t"
@@ -688,9 +685,9 @@ namespace RALRIZA.Common.Logger
                             // per line.
                             if (false == this._prevState)
                             {
-                                StringBuilder strttt = _parent.MakeLogObject("Logging::ThWrite", "Process", LogStatus.Warning, "Enable Logging Again");
-                                if (null != strttt)
-                                    _parent.WriteBufferedLogInternal(strttt);
+                                StringBuilder notice = _parent.MakeLogObject("Logging::ThWrite", "Process", LogStatus.Warning, "Enable Logging Again");
+                                if (null != notice)
+                                    _parent.WriteBufferedLogInternal(notice);
                                 this._prevState = !this._prevState;
                             }
                             for (int ndx = 0; ndx < iSize; ndx++)
@@ -709,9 +706,9 @@ namespace RALRIZA.Common.Logger
                         {
                             if (true == this._prevState)
                             {
-                                StringBuilder strttt = _parent.MakeLogObject("Logging::ThWrite", "Process", LogStatus.Warning, "Not enough Disk Free Space. Disable Logging!");
-                                if (null != strttt)
-                                    _parent.WriteBufferedLogInternal(strttt);
+                                StringBuilder notice = _parent.MakeLogObject("Logging::ThWrite", "Process", LogStatus.Warning, "Not enough Disk Free Space. Disable Logging!");
+                                if (null != notice)
+                                    _parent.WriteBufferedLogInternal(notice);
                                 this._prevState = !this._prevState;
                             }
                         }
