@@ -1,5 +1,6 @@
 using System;
 using EM.DataInterfaces;
+using RALRIZA.BrimeNex.Priority.Common;
 
 namespace RALRIZA.Common
 {
@@ -27,12 +28,12 @@ namespace RALRIZA.Common
            string connectionString = string.Empty;
            if (!isReplicate)
            {
-               connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig("SqlServerConnection");
+               connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(Constants.SQL_SERVER_CONNECTION);
                try
                {
                    // A missing or non-numeric timeout leaves the default of 30 because the
                    // conversion failure is swallowed.
-                   connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig("SqlServerConnectionTimeOut"));
+                   connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SQL_SERVER_CONNECTION_TIME_OUT));
                }
                catch { }
 
@@ -41,7 +42,7 @@ namespace RALRIZA.Common
                if (string.IsNullOrEmpty(connectionString))
                {
                    isReplicate = true;
-                   connectionStringErrorMessage = "Connection definition is missing or no full . Force try use definition for Repeater Mode.";
+                   connectionStringErrorMessage = ErrorMessageConst.cConnectionStringWarningMessageForRepeater;
                }
            }
 
@@ -54,8 +55,8 @@ namespace RALRIZA.Common
                    // Without a replicated definition the direct one is tried; the final check
                    // rejects the request when that is missing too.
                    isReplicate = false;
-                   connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig("SqlServerConnection");
-                   try { connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig("SqlServerConnectionTimeOut")); }
+                   connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(Constants.SQL_SERVER_CONNECTION);
+                   try { connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SQL_SERVER_CONNECTION_TIME_OUT)); }
                    catch { }
                }
            }
@@ -84,7 +85,7 @@ namespace RALRIZA.Common
            }
            else
            {
-               connectionStringErrorMessage = string.Format ("Connection definition is missing. Request Ignored. Check Connection in configuration file. ConnectionString = {0}. RepeaterModeString={1} ", replicateURL + " or SqlServerConnection", isReplicateString);
+               connectionStringErrorMessage = string.Format (ErrorMessageConst.cConnectionStringErrorMessage, replicateURL + " or SqlServerConnection", isReplicateString);
            }
            return ret;
        }

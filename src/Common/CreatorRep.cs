@@ -27,7 +27,7 @@ namespace RALRIZA.Common
                
             else
             {
-                connectionStringErrorMessage = string.Format("Connection definition is missing. Request Ignored. Check Connection in configuration file. ConnectionString = {0}. RepeaterModeString={1} ", replicateURL, string.Empty);
+                connectionStringErrorMessage = string.Format(ErrorMessageConst.cConnectionStringErrorMessage, replicateURL, string.Empty);
             }
             return ret;
         }

@@ -452,11 +452,11 @@ namespace RALRIZA.BrimeNex.Priority.Common
             catch { }
 
             bool bSendOk = false;
-            bool bDisableRegularSendMail = SingletonT<AppConfiguration>.Instance.GetAppConfig("DisableRegularSendMail").ToLower() == bool.TrueString.ToLower();
+            bool bDisableRegularSendMail = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.DISABLE_REGULAR_SEND_MAIL).ToLower() == bool.TrueString.ToLower();
             if (bDisableRegularSendMail)
             {
-                string forceSendMainTo = SingletonT<AppConfiguration>.Instance.GetAppConfig("ForceSendMainTo");
-                string forceSendMainCC = SingletonT<AppConfiguration>.Instance.GetAppConfig("ForceSendMainCC");
+                string forceSendMainTo = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.FORCE_SEND_MAIL_TO);
+                string forceSendMainCC = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.FORCE_SEND_MAIL_CC);
                 //force debug
                 if (!string.IsNullOrEmpty(forceSendMainTo) || !string.IsNullOrEmpty(forceSendMainCC))
                 {
@@ -642,11 +642,11 @@ namespace RALRIZA.BrimeNex.Priority.Common
             // (case-insensitive), or if it is "true" and at least one of the ForceSendMainTo or
             // ForceSendMainCC settings is set. In that case both recipient lists are replaced by
             // the configured values, even when one of them is empty.
-            bool bDisableRegularSendMail = SingletonT<AppConfiguration>.Instance.GetAppConfig("DisableRegularSendMail").ToLower() == bool.TrueString.ToLower();
+            bool bDisableRegularSendMail = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.DISABLE_REGULAR_SEND_MAIL).ToLower() == bool.TrueString.ToLower();
             if (bDisableRegularSendMail)
             {
-                string forceSendMainTo = SingletonT<AppConfiguration>.Instance.GetAppConfig("ForceSendMainTo");
-                string forceSendMainCC = SingletonT<AppConfiguration>.Instance.GetAppConfig("ForceSendMainCC");
+                string forceSendMainTo = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.FORCE_SEND_MAIL_TO);
+                string forceSendMainCC = SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.FORCE_SEND_MAIL_CC);
                 //force debug
                 if (!string.IsNullOrEmpty(forceSendMainTo) || !string.IsNullOrEmpty(forceSendMainCC))
                 {
@@ -816,7 +816,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
             smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
             // The "SynchronSendMail" setting, compared case-insensitively to "true", forces a
             // blocking send even when HasSynchronSend is false and there are no attachments.
-            if (SingletonT<AppConfiguration>.Instance.GetAppConfig("SynchronSendMail").ToLower() == bool.TrueString.ToLower())
+            if (SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SYNCHRON_SEND_MAIL).ToLower() == bool.TrueString.ToLower())
             {
                 synchSend = true;
             }
