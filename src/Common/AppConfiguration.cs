@@ -107,7 +107,7 @@ namespace RALRIZA.Common
                         value = _appConfig.ConnectionStrings.ConnectionStrings[key].ToString();
                 }
             }
-            catch (Exception ex) { Exception x = ex; }
+            catch (Exception) { }
             if (string.IsNullOrEmpty(value))
             {
                 value = "";
@@ -118,7 +118,7 @@ namespace RALRIZA.Common
                         if (null != ConfigurationManager.ConnectionStrings[key])
                             value = ConfigurationManager.ConnectionStrings[key].ToString();
                     }
-                    catch (Exception ex) { Exception x = ex; }
+                    catch (Exception) { }
                 }
             }
             if (string.IsNullOrEmpty(value)) value = string.Empty;

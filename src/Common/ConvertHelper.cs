@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Globalization;
 using System.Drawing;
 using System.Data;
@@ -222,11 +221,11 @@ namespace RALRIZA.Common
                     // PadLeft only pads, so the pattern gets max(1, length) zeros and a length of
                     // 0 still shows one decimal place.
                     string s_0 = "0".PadLeft(_decimalLengthValue, '0');
-                    ret = string.Format("{0:0." + s_0 + "}", value).ToString();
+                    ret = string.Format("{0:0." + s_0 + "}", value);
                 }
                 else
                 {
-                    ret = string.Format("{0:0}", value).ToString();
+                    ret = string.Format("{0:0}", value);
                 }
             }
             return ret;

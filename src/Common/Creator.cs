@@ -69,13 +69,13 @@ namespace RALRIZA.Common
            {
                if (isReplicate)
                {
-                   ret = (EM.DataInterfaces.IDataMarker)new TRep();
+                   ret = new TRep();
                    ((EM.DataInterfaces.IDataMarker1)ret).CreateByParameters(replicateConnectionString);
 
                }
                else
                {
-                   ret = (EM.DataInterfaces.IDataMarker)new TImpl();
+                   ret = new TImpl();
                    ((EM.DataInterfaces.IDataMarker2)ret).CreateByParameters(connectionString, connectionTimeOut);
                }
 

@@ -21,7 +21,7 @@ namespace RALRIZA.Common
             if (!string.IsNullOrEmpty(replicateConnectionString))
             {
                
-                    ret = (EM.DataInterfaces.IDataMarker)new TRep();
+                    ret = new TRep();
                     ((EM.DataInterfaces.IDataMarker1)ret).CreateByParameters(replicateConnectionString);
                 }
                

@@ -118,9 +118,6 @@ namespace RALRIZA.Common
                 MemoryStream tmpStream = new MemoryStream();
                 System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(tmpStream, new System.Text.UTF8Encoding(false));
                 serializer.Serialize(xmlTextWriter, objectToSerialize);
-                // This reassignment yields the same stream object, because BaseStream returns the
-                // stream handed to the writer.
-                tmpStream = (System.IO.MemoryStream)xmlTextWriter.BaseStream;
                 DataStringOfSerializeObject = Serializer<T>.UTF8ByteArrayToString(tmpStream.ToArray());
             }
             else
@@ -355,11 +352,8 @@ namespace RALRIZA.Common
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             System.IO.MemoryStream tmpStream 
             = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(s));
-                    System.Xml.XmlTextWriter xmlTextWriter 
-                        = new System.Xml.XmlTextWriter(tmpStream, System.Text.Encoding.UTF8);
 
-            // The MemoryStream starts at position 0, so Deserialize reads the whole document. The
-            // XmlTextWriter created above is never written to.
+            // The MemoryStream starts at position 0, so Deserialize reads the whole document.
             return (T)serializer.Deserialize(tmpStream);
         }
 
@@ -382,9 +376,6 @@ namespace RALRIZA.Common
                 if (null != textReader)
                     textReader.Close();
             }
-            // Closing a StringReader a second time does nothing further, so this line has no
-            // effect after the finally block.
-            textReader.Close();
         }
         /// <summary>
         /// 把字符串反序列化成相应的对象

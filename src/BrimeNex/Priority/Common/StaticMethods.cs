@@ -392,7 +392,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
         {
             DataTable dt = new DataTable(tableName);
             object[] values = null;
-            if (null != (object)obj)
+            if (null != obj)
             {
                 if (null == columns)
                 {
@@ -487,9 +487,8 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 if (!string.IsNullOrEmpty(mailTo))
                 {
                     string[] mailAdress = mailTo.Split(',', ';', '|');
-                    foreach (string mAdr in mailAdress)
+                    foreach (string sAdr in mailAdress)
                     {
-                        string sAdr = mAdr;
                         try
                         {
                             message.To.Add(new MailAddress(sAdr));
@@ -505,9 +504,8 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 if (!string.IsNullOrEmpty(mailCC))
                 {
                     string[] mailAdress = mailCC.Split(',', ';', '|');
-                    foreach (string mAdr in mailAdress)
+                    foreach (string sAdr in mailAdress)
                     {
-                        string sAdr = mAdr;
                         try
                         {
                             message.CC.Add(new MailAddress(sAdr));
@@ -712,9 +710,8 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 // Recipient lists may be separated by ',', ';' or '|'. An address that fails to
                 // parse is recorded in errorMessage and skipped, and the others are still added.
                 string[] mailAdress = mailTo.Split(',', ';', '|');
-                foreach (string mAdr in mailAdress)
+                foreach (string sAdr in mailAdress)
                 {
-                    string sAdr = mAdr;
                     try
                     {
                         message.To.Add(new MailAddress(sAdr));
@@ -730,9 +727,8 @@ namespace RALRIZA.BrimeNex.Priority.Common
             if (!string.IsNullOrEmpty(mailCC))
             {
                 string[] mailAdress = mailCC.Split(',', ';', '|');
-                foreach (string mAdr in mailAdress)
+                foreach (string sAdr in mailAdress)
                 {
-                    string sAdr = mAdr;
                     try
                     {
                         message.CC.Add(new MailAddress(sAdr));
@@ -968,7 +964,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
         public static bool SaveImage(string fileName, string image)
         {
             bool bRes = false;
-            if (!string.IsNullOrEmpty(fileName) && null != (object)image)
+            if (!string.IsNullOrEmpty(fileName) && null != image)
             {
                 using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                 {
@@ -996,7 +992,7 @@ namespace RALRIZA.BrimeNex.Priority.Common
         public static bool SaveData(string fileName, string data, bool utf8)
         {
             bool bRes = false;
-            if (!string.IsNullOrEmpty(fileName) && null != (object)data)
+            if (!string.IsNullOrEmpty(fileName) && null != data)
             {
                 using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                 {
