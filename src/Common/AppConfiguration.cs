@@ -210,10 +210,10 @@ namespace RALRIZA.Common
                     // "" at first, so no debug file is loaded. A null path loads none either.
                     if (File.Exists(_appDebugConfigPath))
                     {
-                        ExeConfigurationFileMap x = new ExeConfigurationFileMap();
-                        x.ExeConfigFilename = _appDebugConfigPath;
+                        ExeConfigurationFileMap debugMap = new ExeConfigurationFileMap();
+                        debugMap.ExeConfigFilename = _appDebugConfigPath;
                         _appDebugConfig = ConfigurationManager.OpenMappedExeConfiguration(
-                            x, ConfigurationUserLevel.None);
+                            debugMap, ConfigurationUserLevel.None);
                     }
                 }
             }

@@ -220,8 +220,8 @@ namespace RALRIZA.Common
                 {
                     // PadLeft only pads, so the pattern gets max(1, length) zeros and a length of
                     // 0 still shows one decimal place.
-                    string s_0 = "0".PadLeft(_decimalLengthValue, '0');
-                    ret = string.Format("{0:0." + s_0 + "}", value);
+                    string zeros = "0".PadLeft(_decimalLengthValue, '0');
+                    ret = string.Format("{0:0." + zeros + "}", value);
                 }
                 else
                 {
@@ -254,8 +254,8 @@ namespace RALRIZA.Common
                 {
                     if (_doubleValue)
                     {
-                        string s_0 = "0".PadLeft(_decimalLengthValue, '0');
-                        dTmp = Convert.ToDouble(value + "." + s_0);
+                        string zeros = "0".PadLeft(_decimalLengthValue, '0');
+                        dTmp = Convert.ToDouble(value + "." + zeros);
                     }
                     else
                     {

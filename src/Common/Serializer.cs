@@ -254,8 +254,8 @@ namespace RALRIZA.Common
                 { MaxJsonLength = int.MaxValue };
             using (TextReader textReader = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
-                string ss = textReader.ReadToEnd();
-                return Serializer.Deserialize<T>(ss);
+                string jsonText = textReader.ReadToEnd();
+                return Serializer.Deserialize<T>(jsonText);
             }
         }
         /// <summary>
@@ -267,8 +267,8 @@ namespace RALRIZA.Common
             System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             using (TextReader textReader = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
-                string ss = textReader.ReadToEnd();
-                return Serializer.Deserialize<object>(ss);
+                string jsonText = textReader.ReadToEnd();
+                return Serializer.Deserialize<object>(jsonText);
             }
         }
         /// <summary>
@@ -338,20 +338,20 @@ namespace RALRIZA.Common
 
         public static T ReadComplexObjectFromFile(string XMLFileName)
         {
-            string s ;
+            string xmlText ;
             using (var loFile = File.OpenRead(XMLFileName))
             {
                 // StreamReader detects a byte order mark and otherwise decodes as UTF-8.
                 // Re-encoding to UTF-8 below therefore gives the serializer consistent bytes.
                 using (var sr = new StreamReader(loFile))
                 {
-                    s=sr.ReadToEnd();
+                    xmlText=sr.ReadToEnd();
                 }
             }
 
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             System.IO.MemoryStream tmpStream 
-            = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(s));
+            = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlText));
 
             // The MemoryStream starts at position 0, so Deserialize reads the whole document.
             return (T)serializer.Deserialize(tmpStream);

@@ -285,9 +285,9 @@ namespace RALRIZA.Common.Logger
             if (!(null == InfoTitle))
                 title = InfoTitle;
 
-            string _state = "";
-            string _traceID = "";
-            string _sockerEr = "";
+            string state = "";
+            string traceID = "";
+            string socketError = "";
 
             switch (Status)
             {
@@ -296,25 +296,25 @@ namespace RALRIZA.Common.Logger
                     if (null == TraceFamilyID)
                         TraceFamilyID = "";
                     // A negative level prints a generic TRACE tag, with no number.
-                    _state = (int)TraceLevel >= 0 ? string.Format("** TRACE({0}) **", TraceLevel) : "** TRACE **";
+                    state = (int)TraceLevel >= 0 ? string.Format("** TRACE({0}) **", TraceLevel) : "** TRACE **";
 
-                    _traceID = "TRID(" + TraceFamilyID + ")";
+                    traceID = "TRID(" + TraceFamilyID + ")";
                     break;
                 case Common.Logger.Logging.LogStatus.Error:
-                    _state = "** ERROR **";
+                    state = "** ERROR **";
 
                     break;
                 case Common.Logger.Logging.LogStatus.Warning:
-                    _state = "** WARNING **";
+                    state = "** WARNING **";
                     break;
                 case Common.Logger.Logging.LogStatus.Info:
-                    _state = "** INFO **";
+                    state = "** INFO **";
                     break;
                 case Common.Logger.Logging.LogStatus.Fatal:
-                    _state = "** FATAL **";
+                    state = "** FATAL **";
                     break;
                 case Common.Logger.Logging.LogStatus.Exception:
-                    _state = "** EXEPTION **";
+                    state = "** EXEPTION **";
                     break;
             }
 
@@ -322,7 +322,7 @@ namespace RALRIZA.Common.Logger
             if (!(null == SocketErrorObject))
             {
 
-                _sockerEr = "SOCK(" + SocketErrorObject.socketError.ToString() + "," + SocketErrorObject.socketErrorCode.ToString() + ")";
+                socketError = "SOCK(" + SocketErrorObject.socketError.ToString() + "," + SocketErrorObject.socketErrorCode.ToString() + ")";
 
             }
 
@@ -345,7 +345,7 @@ namespace RALRIZA.Common.Logger
 
             // Empty fields still produce their tabs, so the column positions stay the same
             // whatever the status.
-            strLine.AppendFormat("\t[{0}]\t{1}\t{2}\t{3}", _state, _traceID, _sockerEr, LogMessage);
+            strLine.AppendFormat("\t[{0}]\t{1}\t{2}\t{3}", state, traceID, socketError, LogMessage);
 
             // The line is buffered and may not be written until the logger flushes.
             SingletonT<Logging>.Instance.WriteBufferedLog(strLine);

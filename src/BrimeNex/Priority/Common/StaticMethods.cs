@@ -864,33 +864,33 @@ namespace RALRIZA.BrimeNex.Priority.Common
                     res.MailCC = table.Rows[0][MailParametrs.MailCc.ToString()] is DBNull ? "" : (string)table.Rows[0][MailParametrs.MailCc.ToString()];
                     res.SmtpServer = table.Rows[0][MailParametrs.SMTP.ToString()] is DBNull ? "" : (string)table.Rows[0][MailParametrs.SMTP.ToString()];
                     //if in SmtpServer trapped port
-                    string scount = 25.ToString();
+                    string sPort = 25.ToString();
                     // A port given in the server value wins over the SMTPPort column, for example
                     // "smtp.host:587" gives server "smtp.host" and port 587.
                     if (res.SmtpServer.IndexOf(':') > 0)
                     {
                         string[] sar = res.SmtpServer.Split(':');
-                        scount = sar[1];
+                        sPort = sar[1];
                         res.SmtpServer = res.SmtpServer.Split(':')[0];
                     }
                     else
                     {
-                        scount = table.Rows[0][MailParametrs.SMTPPort.ToString()] is DBNull ? 25.ToString() : (string)table.Rows[0][MailParametrs.SMTPPort.ToString()];
+                        sPort = table.Rows[0][MailParametrs.SMTPPort.ToString()] is DBNull ? 25.ToString() : (string)table.Rows[0][MailParametrs.SMTPPort.ToString()];
                     }
                     try
                     {
                         // A missing or non-numeric port falls back to 25.
-                        res.Port = int.Parse(scount);
+                        res.Port = int.Parse(sPort);
                     }
                     catch
                     {
                         res.Port = 25;
                     }
-                    string sS = table.Rows[0][MailParametrs.SMTPTimeout.ToString()] is DBNull ? 15.ToString() : (string)table.Rows[0][MailParametrs.SMTPTimeout.ToString()];
+                    string sTimeout = table.Rows[0][MailParametrs.SMTPTimeout.ToString()] is DBNull ? 15.ToString() : (string)table.Rows[0][MailParametrs.SMTPTimeout.ToString()];
                     try
                     {
                         // A missing or non-numeric timeout falls back to 15.
-                        res.SmtpTimeout = int.Parse(sS);
+                        res.SmtpTimeout = int.Parse(sTimeout);
                     }
                     catch
                     {
@@ -910,12 +910,12 @@ namespace RALRIZA.BrimeNex.Priority.Common
         public static bool FTP_DownloadFile(string ftpServer, string location, string fileName, string ftpUserName, string ftpPassword, string Target)
         {
             bool bRes = false;
-            string ret = "ftp://" + Path.Combine(ftpServer, location, fileName);
-            ret = ret.Replace('\\', '/');
+            string url = "ftp://" + Path.Combine(ftpServer, location, fileName);
+            url = url.Replace('\\', '/');
             using (WebClient myWebClient = new WebClient())
             {
                 myWebClient.Credentials = new NetworkCredential(ftpUserName, ftpPassword);
-                myWebClient.DownloadFile(ret, Target);
+                myWebClient.DownloadFile(url, Target);
                 if (File.Exists(Target))
                     bRes = true;
             }
@@ -936,13 +936,13 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 {
                     using (FileStream stream2 = file2.OpenRead())
                     {
-                        using (BufferedStream stream11 = new BufferedStream(stream1))
+                        using (BufferedStream buffered1 = new BufferedStream(stream1))
                         {
-                            using (BufferedStream stream21 = new BufferedStream(stream2))
+                            using (BufferedStream buffered2 = new BufferedStream(stream2))
                             {
                                 for (long i = 0; i < file1.Length; i++)
                                 {
-                                    if (stream11.ReadByte() != stream21.ReadByte())
+                                    if (buffered1.ReadByte() != buffered2.ReadByte())
                                     {
                                         bRes = false;
                                         break;
