@@ -5,23 +5,16 @@ namespace RALRIZA.Common
     public class RWLocker
     {
         private ReaderWriterLockSlim m_SynchObj = null;
-        private enum mode { none, read, write };
-        /// <summary>
-        /// A single mode field is shared by all threads, so it records the last lock taken by any
-        /// thread, not necessarily the caller's.
-        /// </summary>
-        private mode m_Mode = mode.none;
 
 
         public RWLocker()
         {
             m_SynchObj = new ReaderWriterLockSlim();
-            m_Mode = mode.none;
         }
 
         public bool LockRead(int timeout)
         {
-            bool doProgram = false;
+            bool locktaken = false;
             try
             {
                 // Returns false on timeout. Recursive entry throws with the default recursion
@@ -29,33 +22,31 @@ namespace RALRIZA.Common
                 // stays held.
                 if (m_SynchObj.TryEnterReadLock(timeout))
                 {
-                    m_Mode = mode.read;
-                    doProgram = true;
+                    locktaken = true;
                 }
             }
             catch
             {
-                if (doProgram) UnlockRead();
+                if (locktaken) UnlockRead();
             }
-            return doProgram;
+            return locktaken;
         }
 
         public bool LockWrite(int timeout)
         {
-            bool doProgram = false;
+            bool locktaken = false;
             try
             {
                 if (m_SynchObj.TryEnterWriteLock(timeout))
                 {
-                    m_Mode = mode.write;
-                    doProgram = true;
+                    locktaken = true;
                 }
             }
             catch
             {
-                if (doProgram) UnlockWrite();
+                if (locktaken) UnlockWrite();
             }
-            return doProgram;
+            return locktaken;
         }
 
         public void UnlockRead()
@@ -66,7 +57,6 @@ namespace RALRIZA.Common
                 try
                 {
                     m_SynchObj.ExitReadLock();
-                    m_Mode = mode.none;
                 }
                 catch
                 {
@@ -80,7 +70,6 @@ namespace RALRIZA.Common
                 try
                 {
                     m_SynchObj.ExitWriteLock();
-                    m_Mode = mode.none;
                 }
                 catch
                 {
