@@ -41,4 +41,4 @@ namespace RALRIZA.Common
         }
     }//FileDefParameters
 
-}//namespace EM.Common
+}//namespace RALRIZA.Common
