@@ -22,15 +22,15 @@ namespace RALRIZA.Common
         /// </summary>
         public static string SaveToJson(T input)
         {
-            System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+            System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 
-            return Serializer.Serialize(input);
+            return jsonSerializer.Serialize(input);
         }
         public static void SaveToJSonFile(T objectToSerialize, string fileName)
         {
-            System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer()
+            System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer()
                 { MaxJsonLength = int.MaxValue };
-            string jsonText = Serializer.Serialize(objectToSerialize);
+            string jsonText = jsonSerializer.Serialize(objectToSerialize);
 
             // The second argument is false, so an existing file is overwritten rather than
             // appended to. The UTF8 encoding writes a byte order mark before the text.
@@ -244,18 +244,18 @@ namespace RALRIZA.Common
         /// </summary>
         public static T ReadFromJsonString(string DataStringOfSerializeObject)
         {
-            System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-            return Serializer.Deserialize<T>(DataStringOfSerializeObject);
+            System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+            return jsonSerializer.Deserialize<T>(DataStringOfSerializeObject);
         }
 
         public static T ReadJSonFromFile(string fileName)
         {
-            System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer()
+            System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer()
                 { MaxJsonLength = int.MaxValue };
             using (TextReader textReader = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
                 string jsonText = textReader.ReadToEnd();
-                return Serializer.Deserialize<T>(jsonText);
+                return jsonSerializer.Deserialize<T>(jsonText);
             }
         }
         /// <summary>
@@ -264,11 +264,11 @@ namespace RALRIZA.Common
         /// </summary>
         public static object ReadJSonFromFile2(string fileName)
         {
-            System.Web.Script.Serialization.JavaScriptSerializer Serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+            System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             using (TextReader textReader = new StreamReader(fileName, System.Text.Encoding.UTF8))
             {
                 string jsonText = textReader.ReadToEnd();
-                return Serializer.Deserialize<object>(jsonText);
+                return jsonSerializer.Deserialize<object>(jsonText);
             }
         }
         /// <summary>

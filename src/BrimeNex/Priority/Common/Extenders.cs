@@ -63,10 +63,10 @@ namespace RALRIZA.BrimeNex.Priority.Common
                 {
                     DataTable dtcol = new DataTable(t.Name);
                     dtcol.Columns.Add(t.Name);
-                    foreach (var str in list)
+                    foreach (var value in list)
                     {
                         DataRow rowObj = dtcol.NewRow();
-                        rowObj[0] = str;
+                        rowObj[0] = value;
                         dtcol.Rows.Add(rowObj);
                     }
                     return dtcol;
