@@ -25,18 +25,17 @@ namespace RALRIZA.Common
            bool isReplicate = SingletonT<AppConfiguration>.Instance.GetAppConfig(isReplicateString, System.Boolean.FalseString).ToLower() == "true";
            int connectionTimeOut = 30;
 
-           string connectionString = string.Empty;
+           // The direct definition is read in both modes, since replication falls back to it.
+           string connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(Constants.SQL_SERVER_CONNECTION);
+           try
+           {
+               // A missing or non-numeric timeout leaves the default of 30 because the
+               // conversion failure is swallowed.
+               connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SQL_SERVER_CONNECTION_TIME_OUT));
+           }
+           catch { }
            if (!isReplicate)
            {
-               connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(Constants.SQL_SERVER_CONNECTION);
-               try
-               {
-                   // A missing or non-numeric timeout leaves the default of 30 because the
-                   // conversion failure is swallowed.
-                   connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SQL_SERVER_CONNECTION_TIME_OUT));
-               }
-               catch { }
-
                // With no direct connection string the method switches to replication and records a
                // warning, but still tries to build a worker.
                if (string.IsNullOrEmpty(connectionString))
@@ -55,9 +54,6 @@ namespace RALRIZA.Common
                    // Without a replicated definition the direct one is tried; the final check
                    // rejects the request when that is missing too.
                    isReplicate = false;
-                   connectionString = SingletonT<AppConfiguration>.Instance.GetConnectConfig(Constants.SQL_SERVER_CONNECTION);
-                   try { connectionTimeOut = Convert.ToInt32(SingletonT<AppConfiguration>.Instance.GetAppConfig(Constants.SQL_SERVER_CONNECTION_TIME_OUT)); }
-                   catch { }
                }
            }
 
